@@ -21,21 +21,22 @@ namespace DicomDirCorrectionAndBurning {
             if (det == 0) {
                 angle = 0;
             } else {
-                angle = System.Math.Acos(dot / det) * 180 / System.Math.PI;
+                angle = System.Math.Acos(System.Math.Max(-1, System.Math.Min(1, dot / det))) * 180 / System.Math.PI;
             }
             return angle;
         }
         
         public static double CalculeAngleScoliose(Point p1, Point p2, Point p3, Point p4) {
             float TOP, BOT;
-            // A vertical segment has no finite slope, so a very large value is used in its place.
+            // A vertical segment has no finite slope, so a very large value is used in its place, one
+            // that a float still holds when it is multiplied by the other slope.
             if (p2.X == p1.X) {
-                TOP = (float)(1.5 * System.Math.Pow(10, 308));
+                TOP = (float)(1.5 * System.Math.Pow(10, 18));
             } else {
                 TOP = (float)(p2.Y - p1.Y) / (float)(p2.X - p1.X);
             }
             if (p4.X == p3.X) {
-                BOT = (float)(1.5 * System.Math.Pow(10, 308));
+                BOT = (float)(1.5 * System.Math.Pow(10, 18));
             } else {
                 BOT = (float)(p4.Y - p3.Y) / (float)(p4.X - p3.X);
             }
