@@ -5,13 +5,13 @@ namespace Tests {
 
     public class GarnoViaInfoTests {
         [Fact]
-        public void CalculeAngleGivesTheTurnAtC() {
+        public void CalculeAngleGivesTheAngleAtC() {
             Assert.Equal(90, GarnoViaInfo.CalculeAngle(new Point(0, 0), new Point(1, 0), new Point(1, 1)), 6);
         }
 
         [Fact]
-        public void CalculeAngleGivesZeroForAStraightLineOrAPointOnC() {
-            Assert.Equal(0, GarnoViaInfo.CalculeAngle(new Point(0, 0), new Point(2, 3), new Point(4, 6)));
+        public void CalculeAngleGives180ForAStraightLineAndZeroForAPointOnC() {
+            Assert.Equal(180, GarnoViaInfo.CalculeAngle(new Point(0, 0), new Point(2, 3), new Point(4, 6)));
             Assert.Equal(0, GarnoViaInfo.CalculeAngle(new Point(1, 1), new Point(1, 1), new Point(3, 0)));
         }
 

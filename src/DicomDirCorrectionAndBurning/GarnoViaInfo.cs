@@ -6,10 +6,10 @@ namespace DicomDirCorrectionAndBurning {
         //angle = acos((AB.AC)/(|AB|.|AC|)), avec AB.AC = (x2−x1)(x3−x1)+(y2−y1)(y3−y1) et |AB| = sqrt((x2−x1)²+(y2−y1)²).
         public static double CalculeAngle(Point p1, Point c, Point p2) {
             double angle = 0;
-            // The vectors are p1→c and c→p2, so the result is the turn between them. For
-            // (0,0),(1,0),(2,0) it gives 0°. For (0,0),(1,0),(1,1) it gives 90°.
-            double xp1c = c.X - p1.X;
-            double yp1c = c.Y - p1.Y;
+            // The vectors are c→p1 and c→p2, so the result is the angle at c. For
+            // (0,0),(1,0),(2,0) it gives 180°. For (0,0),(1,0),(1,1) it gives 90°.
+            double xp1c = p1.X - c.X;
+            double yp1c = p1.Y - c.Y;
             double xcp2 = p2.X - c.X;
             double ycp2 = p2.Y - c.Y;
             double dot = xp1c * xcp2 + yp1c * ycp2;
