@@ -31,9 +31,9 @@ namespace IMAPI2.Interop {
                     // Each handler gets its own sink and cookie, so each one can be unadvised on
                     // its own.
                     IMAPI2.Interop.DFileSystemImageImport_SinkHelper helper1 = new IMAPI2.Interop.DFileSystemImageImport_SinkHelper(value);
-                    int num1;
-                    this.m_connectionPoint.Advise(helper1, out num1);
-                    helper1.Cookie = num1;
+                    int cookie;
+                    this.m_connectionPoint.Advise(helper1, out cookie);
+                    helper1.Cookie = cookie;
                     // The table is keyed by the handler delegate. Adding the same delegate twice
                     // makes Hashtable.Add throw after Advise has already succeeded.
                     this.m_aEventSinkHelpers.Add(helper1.UpdateDelegate, helper1);
@@ -107,9 +107,9 @@ namespace IMAPI2.Interop {
             add {
                 lock (this) {
                     IMAPI2.Interop.DWriteEngine2_SinkHelper helper1 = new IMAPI2.Interop.DWriteEngine2_SinkHelper(value);
-                    int num1;
-                    this.m_connectionPoint.Advise(helper1, out num1);
-                    helper1.Cookie = num1;
+                    int cookie;
+                    this.m_connectionPoint.Advise(helper1, out cookie);
+                    helper1.Cookie = cookie;
                     this.m_aEventSinkHelpers.Add(helper1.UpdateDelegate, helper1);
                 }
             }
