@@ -8,20 +8,20 @@ namespace DicomDirCorrectionAndBurning {
             double angle = 0;
             // The vectors are c→p1 and c→p2, so the result is the angle at c. For
             // (0,0),(1,0),(2,0) it gives 180°. For (0,0),(1,0),(1,1) it gives 90°.
-            double xp1c = p1.X - c.X;
-            double yp1c = p1.Y - c.Y;
+            double xcp1 = p1.X - c.X;
+            double ycp1 = p1.Y - c.Y;
             double xcp2 = p2.X - c.X;
             double ycp2 = p2.Y - c.Y;
-            double dot = xp1c * xcp2 + yp1c * ycp2;
-            double lenp1c = System.Math.Sqrt(System.Math.Pow(xp1c, 2) + System.Math.Pow(yp1c, 2));
+            double dot = xcp1 * xcp2 + ycp1 * ycp2;
+            double lencp1 = System.Math.Sqrt(System.Math.Pow(xcp1, 2) + System.Math.Pow(ycp1, 2));
             double lencp2 = System.Math.Sqrt(System.Math.Pow(xcp2, 2) + System.Math.Pow(ycp2, 2));
-            double det = lenp1c * lencp2;
+            double lenProduct = lencp1 * lencp2;
             // If either point coincides with c, the length is zero and 0 is returned instead of
             // dividing by it.
-            if (det == 0) {
+            if (lenProduct == 0) {
                 angle = 0;
             } else {
-                angle = System.Math.Acos(System.Math.Max(-1, System.Math.Min(1, dot / det))) * 180 / System.Math.PI;
+                angle = System.Math.Acos(System.Math.Max(-1, System.Math.Min(1, dot / lenProduct))) * 180 / System.Math.PI;
             }
             return angle;
         }
